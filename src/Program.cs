@@ -24,7 +24,8 @@ namespace MFlashUpdPkgSigCreator
         private static void praseArguments(string[] args)
         {
             // Unrecognized arguments are skipped, each flag takes the next argument as its value,
-            // and a repeated flag keeps its last value.
+            // and a repeated flag keeps its last value. A missing /i stops the run before any file
+            // is touched.
             for (int index = 0; index < args.Length; index++)
             {
                 switch (args[index])
@@ -39,6 +40,7 @@ namespace MFlashUpdPkgSigCreator
                         break;
                 }
             }
+            ArgumentNullException.ThrowIfNull(biosVerInfo, "/i");
         }
 
         private static void removeOldFileIfExist()

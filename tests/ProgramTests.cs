@@ -5,7 +5,8 @@ using Xunit;
 
 namespace MFlashUpdPkgSigCreator.Tests
 {
-    // One class, so xunit runs these one at a time: the program keeps its settings in static fields.
+    // One class, so xunit runs these one at a time: the program keeps its settings in static fields,
+    // which Run clears first, as a fresh start would.
     public class ProgramTests : IDisposable
     {
         private readonly string output = Path.GetTempFileName();
@@ -14,9 +15,12 @@ namespace MFlashUpdPkgSigCreator.Tests
 
         private static void Run(params string[] args)
         {
+            MethodInfo main = Assembly.Load("MFlashUpdPkgSigCreator").EntryPoint;
+            foreach (FieldInfo field in main.DeclaringType.GetFields(BindingFlags.NonPublic | BindingFlags.Static))
+                field.SetValue(null, null);
             try
             {
-                Assembly.Load("MFlashUpdPkgSigCreator").EntryPoint.Invoke(null, new object[] { args });
+                main.Invoke(null, new object[] { args });
             }
             catch (TargetInvocationException e)
             {
@@ -39,6 +43,14 @@ namespace MFlashUpdPkgSigCreator.Tests
         {
             Run("/i", "1.00", "/x", "/i", "2.5", "/o", output);
             Assert.Equal("$mFUp$\n2.5", File.ReadAllText(output));
+        }
+
+        [Fact]
+        public void KeepsTheOldFileWhenTheVersionIsMissing()
+        {
+            File.WriteAllText(output, "old");
+            Assert.Throws<ArgumentNullException>(() => Run("/o", output));
+            Assert.Equal("old", File.ReadAllText(output));
         }
 
         [Fact]
