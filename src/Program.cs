@@ -16,12 +16,12 @@ namespace MFlashUpdPkgSigCreator
 
         static void Main(string[] args)
         {
-            praseArguments(args);
+            parseArguments(args);
             removeOldFileIfExist();
             generateSignatureFile();
         }
 
-        private static void praseArguments(string[] args)
+        private static void parseArguments(string[] args)
         {
             // Unrecognized arguments are skipped, each flag takes the next argument as its value,
             // and a repeated flag keeps its last value. A missing /i stops the run before any file
